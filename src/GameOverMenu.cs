@@ -65,6 +65,7 @@ public class GameOverMenu : MonoBehaviour {
 	}
 
 	public void ResetContinues(){
+		continuesLeft = 2;
 	}
 
 	/// <summary>

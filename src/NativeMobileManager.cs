@@ -1,15 +1,9 @@
 using System;
 using UnityEngine;
 using SA.IOSNative.StoreKit;
-using SA.IOSNative.Social;
 using SA.IOSNative.Core;
-using SA.IOSNative.Utilities;
-using SA.IOSNative.Acvivity;
-using SA.IOSNative.AppEvents;
 using SA.Common.Models;
 using SA.Common.Pattern;
-using SA.Common.ImageProvider;
-using SA.IOSNative.ReplayKit;
 
 public class NativeMobileManager : MonoBehaviour {
 

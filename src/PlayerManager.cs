@@ -427,6 +427,8 @@ public class PlayerManager : MonoBehaviour
 		dash = GetComponent<Dash>();
 
 		playerShield = GetComponentInChildren<PlayerShield>();
+
+		StartCoroutine(WaitForGameManager());
 	}
 
 	/// <summary>

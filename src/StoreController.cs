@@ -346,7 +346,7 @@ public class StoreController : MonoBehaviour {
     /// </summary>
     void SetStoreLocationToSelection()
     {
-        storeLocation = StoreLocation.Selection;
+        storeLocation = StoreLocation.Main;
         shipsSelector.SetActive(true);
         upgradesSelector.SetActive(true);
         unlockSelectHolder.gameObject.SetActive(false);
@@ -354,7 +354,7 @@ public class StoreController : MonoBehaviour {
         unlockButton.gameObject.SetActive(false);
         EnableDisableLeftButton(false);
         EnableDisableRightButton(false);
-        // In Selection no branch matches, so this call leaves the buttons as they are.
+        // In Main this shows the remove-ads button unless ads are removed.
         SetUpCurrentItemValues();
         ResetShipView();
         ResetUpgradeView();

@@ -40,7 +40,7 @@ public class TeachDash : MonoBehaviour
 
     public void ObstacleCollisionWasMade()
     {
-        ExplosionOver();
+        player.PlayExplosionInTutorial(gameObject);
     }
 
     public void ContinueTutorial()

@@ -36,7 +36,7 @@ public class TeachTurning : MonoBehaviour
 
     public void ObstacleCollisionWasMade()
     {
-        ExplosionOver();
+        player.PlayExplosionInTutorial(gameObject);
     }
 
     void ExplosionOver()

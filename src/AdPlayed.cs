@@ -1,0 +1,5 @@
+public enum AdPlayed
+{
+    Continue,
+    Rewarded
+}

@@ -1,0 +1,8 @@
+public enum CountDownState
+{
+    Ready,
+    Three,
+    Two,
+    One,
+    Go
+}

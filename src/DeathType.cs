@@ -1,0 +1,7 @@
+public enum DeathType
+{
+    Explode,
+    Instant,
+    Shrink,
+    AIR
+}

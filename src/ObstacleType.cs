@@ -1,0 +1,6 @@
+public enum ObstacleType
+{
+    Asteroid,
+    Particle,
+    Planet
+}

@@ -1,0 +1,5 @@
+public enum PurchaseType
+{
+    Ship,
+    Upgrades
+}

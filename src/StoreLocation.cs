@@ -1,0 +1,6 @@
+public enum StoreLocation
+{
+    Main,
+    Ships,
+    Upgrades
+}
