@@ -381,7 +381,7 @@ public static class Scenes
 		Img("SoundOn", muteIcon.transform);
 		Img("SoundOff", muteIcon.transform);
 		Btn<SettingsManager>("Rate", settings.transform, settings, s => s.RateGameButtonTapped());
-		Btn<SettingsManager>("Tutorial", settings.transform, settings, s => s.ResetTutorialButtonTapped());
+		Btn<SettingsManager>("Replay Tutorial", settings.transform, settings, s => s.ResetTutorialButtonTapped());
 		Btn<SettingsManager>("Restore Purchases", settings.transform, settings, s => s.RestorePurchasesButtonTapped());
 	}
 
