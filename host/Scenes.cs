@@ -512,7 +512,8 @@ public static class Scenes
 		item.AddComponent<Image>();
 		Txt("Name", item.transform, name);
 		Ui("Lock", item.transform).AddComponent<Animator>();
-		item.AddComponent<StoreItem>();
+		// The store names its ships in code; an upgrade's name comes with its prefab.
+		item.AddComponent<StoreItem>().itemName = name;
 		return item;
 	}
 
