@@ -1,6 +1,6 @@
 // Stand-in for the cross-platform billing plug-in (UM_InAppPurchaseManager with its product and
-// result types). It answers unpaid: Init connects, but no product is owned and a purchase fails,
-// unless a test's own call to MarkOwnedForTest has marked that product owned.
+// result types). It answers unpaid: Init connects half a second later, but no product is owned and
+// a purchase fails, unless a test's own call to MarkOwnedForTest has marked that product owned.
 using System;
 using System.Collections.Generic;
 using SA.Common.Models;
@@ -75,6 +75,8 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
 	private static readonly HashSet<string> ownedProductIds = new HashSet<string>();
 
 	private bool connected;
+	// When a connection asked for by Init answers: like the store's, a moment later, not at once.
+	private float connectAt = -1;
 
 	/// <summary>
 	/// Test-only: marks a product (NoAds, Shield or Blink) owned, as if bought earlier. Nothing else
@@ -125,6 +127,16 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
 
 	public void Init()
 	{
+		connectAt = Time.realtimeSinceStartup + 0.5f;
+	}
+
+	private void Update()
+	{
+		if (connectAt < 0 || Time.realtimeSinceStartup < connectAt)
+		{
+			return;
+		}
+		connectAt = -1;
 		connected = true;
 		if (OnBillingConnectFinishedAction != null)
 		{
