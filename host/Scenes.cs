@@ -177,7 +177,8 @@ public static class Scenes
 		// The scripts, in an order of Awake that works: the services first; the error notice and the
 		// game-over menu before UiManager hides their screens and before GameManager loads the save;
 		// UiManager before the player's Dash asks it for the dash slider; the player before GameManager
-		// gives it its ship; the store after the save is loaded.
+		// gives it its ship; the shield after GameManager, so that it has its player before the player
+		// switches an unbought shield off; the store after the save is loaded.
 		native.AddComponent<NativeMobileManager>();
 		native.AddComponent<SupersonicManager>();
 		sound.AddComponent<SoundManager>();
@@ -190,10 +191,10 @@ public static class Scenes
 		player.AddComponent<PlayerManager>();
 		player.AddComponent<Dash>();
 		Find(player, "DashArrow").AddComponent<DashArrow>();
-		Find(player, "Shield").AddComponent<PlayerShield>();
 		Find(ui, "InGame").AddComponent<InGameUI>();
 		Find(ui, "CountDownScreen").AddComponent<CountDownScreen>();
 		gameManager.AddComponent<GameManager>();
+		Find(player, "Shield").AddComponent<PlayerShield>();
 		Find(ui, "Store Screen").AddComponent<StoreController>();
 		Find(ui, "Settings Screen").AddComponent<SettingsManager>();
 		Find(ui, "CoinsForAdScreen").AddComponent<CoinsForAd>();
