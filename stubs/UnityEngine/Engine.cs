@@ -26,7 +26,7 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
-		public static int FrameCount { get; private set; }
+		static int FrameCount;
 
 		// An empty world: no objects, scenes or prefabs, time at zero, no keys held.
 		public static void Reset(int seed = 0)
@@ -84,9 +84,9 @@ namespace UnityEngine
 			return go;
 		}
 
-		public static void BeginLoad() { loadDepth++; }
+		static void BeginLoad() { loadDepth++; }
 
-		public static void EndLoad()
+		static void EndLoad()
 		{
 			if (--loadDepth > 0)
 			{

@@ -206,7 +206,7 @@ namespace UnityEngine
 			for (Transform t = transform; t != null; t = t.parentTransform)
 			{
 				T found = t.gameObject.GetComponent<T>();
-				if (found != null && !found.Equals(null))
+				if (found != null)
 				{
 					return found;
 				}
@@ -315,7 +315,7 @@ namespace UnityEngine
 		Quaternion localRot = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
-		public Quaternion localRotation
+		internal Quaternion localRotation
 		{
 			get { return localRot; }
 			set { localRot = Quaternion.Normalize(value); }
@@ -339,18 +339,18 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
 		}
 
-		public Vector3 TransformPoint(Vector3 point)
+		internal Vector3 TransformPoint(Vector3 point)
 		{
 			Vector3 p = localPosition + localRot * Vector3.Scale(localScale, point);
 			return parentTransform == null ? p : parentTransform.TransformPoint(p);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 point)
+		internal Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 p = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
 			p = Quaternion.Inverse(localRot) * (p - localPosition);

@@ -13,7 +13,6 @@ namespace UnityEngine
 		Vector3 force;
 		bool sleeping;
 		public Vector3 angularVelocity;
-		public float mass = 1f;
 
 		public Vector3 velocity
 		{
@@ -60,7 +59,7 @@ namespace UnityEngine
 			{
 				return;
 			}
-			currentVelocity = currentVelocity + force / mass * dt;
+			currentVelocity = currentVelocity + force * dt;
 			force = Vector3.zero;
 			transform.position = transform.position + currentVelocity * dt;
 		}
@@ -70,12 +69,11 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger = true;
-		public Vector3 center;
 
 		// The nearest rigidbody on this object or above it.
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
-		internal Vector2 WorldCenter { get { return transform.TransformPoint(center); } }
+		internal Vector2 WorldCenter { get { return transform.position; } }
 
 		internal bool Live { get { return enabled && !destroyed && gameObject.activeInHierarchy; } }
 	}

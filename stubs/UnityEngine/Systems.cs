@@ -32,12 +32,8 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
 		LeftArrow,
 		RightArrow,
-		UpArrow,
-		DownArrow,
-		Space,
 		Escape
 	}
 
@@ -86,15 +82,7 @@ namespace UnityEngine
 
 	public enum TextAnchor
 	{
-		UpperLeft,
-		UpperCenter,
-		UpperRight,
-		MiddleLeft,
-		MiddleCenter,
-		MiddleRight,
-		LowerLeft,
-		LowerCenter,
-		LowerRight
+		LowerCenter
 	}
 
 	public class Texture2D : Object
