@@ -1,4 +1,6 @@
 // Stand-in for Unity's engine: camera and the rendering-free components, which keep their state.
+using System.Linq;
+
 namespace UnityEngine
 {
 	public class Camera : Behaviour
@@ -11,10 +13,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (Object found in FindObjectsOfType(typeof(Camera)))
+				foreach (Camera camera in Physics.kept.OfType<Camera>())
 				{
-					Camera camera = (Camera)found;
-					if (camera.enabled)
+					if (camera.enabled && !camera.destroyed && camera.gameObject.activeInHierarchy)
 					{
 						return camera;
 					}

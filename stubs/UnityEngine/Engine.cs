@@ -132,10 +132,11 @@ namespace UnityEngine
 
 		internal static void Added(Component c)
 		{
-			Collider collider = c as Collider;
-			if (collider != null)
+			// Colliders, rigidbodies and cameras are kept in lists of their own, which the physics step
+			// and Camera.main read every frame.
+			if (c is Collider || c is Rigidbody || c is Camera)
 			{
-				Physics.colliders.Add(collider);
+				Physics.kept.Add(c);
 			}
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb == null)

@@ -4,6 +4,7 @@
 // sideways (the walls at the edges of the view).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -104,19 +105,19 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		internal static List<Collider> colliders = new List<Collider>();
+		internal static List<Component> kept = new List<Component>();
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
 		internal static void Reset()
 		{
-			colliders = new List<Collider>();
+			kept = new List<Component>();
 			touching = new HashSet<(Collider, Collider)>();
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius)
 		{
 			List<Collider> found = new List<Collider>();
-			foreach (Collider c in colliders)
+			foreach (Collider c in kept.OfType<Collider>())
 			{
 				if (c.Live && Overlap(c, position, radius))
 				{
@@ -174,12 +175,15 @@ namespace UnityEngine
 		// rigidbody, and colliders of one rigidbody don't meet.
 		internal static void Simulate(float dt)
 		{
-			foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
+			foreach (Rigidbody body in kept.OfType<Rigidbody>().ToArray())
 			{
-				body.Simulate(dt);
+				if (body.gameObject.activeInHierarchy)
+				{
+					body.Simulate(dt);
+				}
 			}
 
-			Collider[] live = colliders.FindAll(c => c.Live).ToArray();
+			Collider[] live = kept.OfType<Collider>().Where(c => c.Live).ToArray();
 			Rigidbody[] bodies = Array.ConvertAll(live, c => c.attachedRigidbody);
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			List<(Collider, Collider)> pairs = new List<(Collider, Collider)>();
@@ -210,7 +214,7 @@ namespace UnityEngine
 					Send(b, a, message);
 				}
 			}
-			colliders.RemoveAll(c => c.destroyed);
+			kept.RemoveAll(c => c.destroyed);
 		}
 
 		static bool Block((Collider, Collider) pair)
