@@ -16,11 +16,17 @@ public static class Program
 	{
 		string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".ship-game");
 		bool mobile = false;
+		// Unity seeds its generator afresh at each start; --seed N plays a given game again.
+		int seed = Environment.TickCount;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data" && i + 1 < args.Length)
 			{
 				data = args[++i];
+			}
+			else if (args[i] == "--seed" && i + 1 < args.Length)
+			{
+				seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
 			}
 			else if (args[i] == "--mobile")
 			{
@@ -28,8 +34,8 @@ public static class Program
 			}
 		}
 		Directory.CreateDirectory(data);
-		Console.WriteLine("Save folder: " + data + (mobile ? " (phone)" : string.Empty));
-		Scenes.Start(data, mobile);
+		Console.WriteLine("Save folder: " + data + (mobile ? " (phone)" : string.Empty) + ", seed " + seed);
+		Scenes.Start(data, mobile, seed);
 
 		string line;
 		while ((line = Console.ReadLine()) != null)

@@ -14,10 +14,11 @@ public static class Scenes
 	// The touch controls (pointer down and up) by object, for the host's press and release.
 	public static readonly Dictionary<GameObject, Action<bool>> TouchControls = new Dictionary<GameObject, Action<bool>>();
 
-	// A fresh world with the scenes and prefabs registered, scene 0 loaded and scene 1 loading.
-	public static void Start(string dataPath, bool mobile)
+	// A fresh world with the scenes and prefabs registered, scene 0 loaded and scene 1 loading; the seed
+	// starts UnityEngine.Random.
+	public static void Start(string dataPath, bool mobile, int seed = 0)
 	{
-		Engine.Reset();
+		Engine.Reset(seed);
 		PluginStandIns.Reset();
 		TouchControls.Clear();
 		Application.persistentDataPath = dataPath;
@@ -162,7 +163,7 @@ public static class Scenes
 		GameObject menuBg = Obj("MenuBG", null);
 		GameObject backgrounds = BuildBackgrounds();
 		GameObject wormhole = Obj("Wormhole", null);
-		Sphere<SphereCollider>(wormhole, 1f);
+		Sphere<SphereCollider>(wormhole, 3f);
 		Sprite(Obj("Sprite", wormhole.transform));
 		GameObject starCollect = CanvasObj("StarCollect", null, false);
 		Ui("MoveStarToPoint", starCollect.transform).transform.localPosition = new Vector3(-400, 850, 0);

@@ -172,6 +172,12 @@ public partial class RunTests
 		Assert.True(Ship.y < 5);
 		Assert.Equal(9.5f + 2.75f, Camera.main.transform.position.y, 2);
 		Assert.True(Get<SpriteRenderer>("Wormhole/Sprite").enabled);
+		// The wormhole's trigger reaches the respawned ship, so the camera follows it again (issue 14).
+		Do("key left down");
+		Wait(0.3f);
+		Do("key left up");
+		WaitUntil(() => Ship.y > 14);
+		Assert.InRange(Camera.main.transform.position.y - Ship.y, 2, 3.5f);
 
 		// Tutorial hazards keep moving in a pause: the dash lesson's particle reaches a ship paused in its path.
 		Launch(tutorialDone: false);
