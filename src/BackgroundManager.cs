@@ -111,9 +111,9 @@ public class BackgroundManager : MonoBehaviour
         float y = location.y;
         float z = 0;
 
-        // Cast to int truncates toward zero rather than rounding to a multiple of scaler, e.g. y
-        // 30 with scaler 13.6 gives 2.
-        int setLocY = (int) (y / scaler);
+        // Cast to int truncates toward zero, so the lowest background starts at the multiple of
+        // scaler at or below y, e.g. y 30 with scaler 13.6 gives 27.2.
+        float setLocY = (int) (y / scaler) * scaler;
 
 
         bg1.transform.position = new Vector3(x, setLocY, z);

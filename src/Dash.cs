@@ -369,11 +369,14 @@ public class Dash : MonoBehaviour
 
 			// Scales the velocity so its Y part equals the forward speed while keeping the dash
 			// direction; for example (10, 20) with MAX_VELOCITY_Y 5 becomes (2.5, 5). A Y velocity
-			// of zero makes this divide by zero.
+			// of zero is left as it is, since no scale gives it the forward speed.
 			float divideBy = tempY / player.MAX_VELOCITY_Y;
 
-			tempY /= divideBy;
-			tempX /= divideBy;
+			if( divideBy != 0 )
+			{
+				tempY /= divideBy;
+				tempX /= divideBy;
+			}
 
 			rigidBody.velocity = new Vector3(tempX, tempY, 0);
 

@@ -91,5 +91,8 @@ public class FeedbackManager : MonoBehaviour
             UiManager.sharedInstance.CloseFeedbackScreenTapped();
             yield break;
         }
+
+        // Any other answer leaves the text, and the button can send it again.
+        sendButton.interactable = true;
     }
 }

@@ -584,12 +584,25 @@ public class GameManager : MonoBehaviour
 		{
 			BinaryFormatter bf = new BinaryFormatter();
 			// The binder limits what Deserialize will build. Any other type makes it throw
-			// SerializationException.
+			// SerializationException, as does a file cut short; such a file is refused and the
+			// defaults are loaded.
 			bf.Binder = new SaveDataBinder();
 
 			FileStream file = File.Open (Application.persistentDataPath + "/gameData_0.dat", FileMode.Open);
-			SaveData data = (SaveData)bf.Deserialize (file);
-			file.Close ();
+			SaveData data;
+			try
+			{
+				data = (SaveData)bf.Deserialize (file);
+			}
+			catch (SerializationException)
+			{
+				LoadDefaultSavedData();
+				return;
+			}
+			finally
+			{
+				file.Close ();
+			}
 
 			collectedCoins = data.coinsCollected;
 			highScore = data.highScoreTimer;

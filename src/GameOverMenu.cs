@@ -70,7 +70,8 @@ public class GameOverMenu : MonoBehaviour {
 
 	/// <summary>
 	/// Only refreshes while the canvas is hidden unless forced, so the button state is frozen while
-	/// the screen is showing. It becomes interactable only at 25 or more collected coins.
+	/// the screen is showing. It becomes interactable only at 25 or more collected coins while a
+	/// continue is left.
 	/// </summary>
 	public void UpdateContinueButton(bool updateWhenActive){
 		bool update = false;
@@ -80,7 +81,7 @@ public class GameOverMenu : MonoBehaviour {
 
 		if (update){
 			bool interactable = false;
-			if (GameManager.sharedInstance.collectedCoins >= 25){
+			if (GameManager.sharedInstance.collectedCoins >= 25 && continuesLeft > 0){
 				interactable = true;
 			}
 			continueButton.interactable = interactable;
@@ -107,8 +108,10 @@ public class GameOverMenu : MonoBehaviour {
 		long convertScore = (long)(score * 100);
 
 		if (this.score/60 > 1){
-			int minutes = (int)(this.score/60);
-			float seconds = this.score - minutes*60;
+			// Rounded to tenths first, so 119.96 shows as "2:00.0", not "1:60.0".
+			float shown = Mathf.Round(this.score * 10) / 10;
+			int minutes = (int)(shown/60);
+			float seconds = shown - minutes*60;
 			thisRunText.text = minutes.ToString () + ":" + seconds.ToString ("00.0");
 		}
 		else{
@@ -134,8 +137,10 @@ public class GameOverMenu : MonoBehaviour {
 		GameManager.sharedInstance.SubmitScoreToLeaderboard(convertScore);
 
 		if (highScore/60 > 1){
-			int minutes = (int)(highScore/60);
-			float seconds = highScore - minutes*60;
+			// Rounded to tenths first, so 119.96 shows as "2:00.0", not "1:60.0".
+			float shown = Mathf.Round(highScore * 10) / 10;
+			int minutes = (int)(shown/60);
+			float seconds = shown - minutes*60;
 			highScoreText.text = minutes.ToString () + ":" + seconds.ToString ("00.0");
 		}
 		else{

@@ -153,14 +153,15 @@ public class InGameUI : MonoBehaviour {
 			gameTimer += Time.deltaTime;
 
 			// Below 60 s a "0:" prefix is added by hand, e.g. 42.1 shows as "0:42.1"; 75.3 shows
-			// as "1:15.3".
-			if (gameTimer/60 > 1){
-				int minutes = (int)(gameTimer/60);
-				float seconds = gameTimer - minutes*60;
+			// as "1:15.3". The time is rounded to tenths first, so 59.96 shows as "1:00.0".
+			float shownTimer = Mathf.Round(gameTimer * 10) / 10;
+			if (shownTimer/60 >= 1){
+				int minutes = (int)(shownTimer/60);
+				float seconds = shownTimer - minutes*60;
 				timerText.text = minutes.ToString () + ":" + seconds.ToString ("00.0");
 			}
 			else{
-				timerText.text = "0:" + gameTimer.ToString ("00.0");
+				timerText.text = "0:" + shownTimer.ToString ("00.0");
 			}
 		}
 

@@ -33,14 +33,16 @@ public class MainMenuManager : MonoBehaviour {
 			StartCoroutine(WaitForGameManager());
 		}
 		else{
+			// Stopping first keeps repeat checks from stacking several shake loops, and ends the
+			// shake once nothing is affordable.
+			StopAllCoroutines();
+			storeButton.transform.rotation = Quaternion.identity;
 			if (StoreController.sharedInstance.shipsPurchased < 5){
 				if (GameManager.sharedInstance.collectedCoins >= 100){
 					shake = true;
 				}
 
 				if (shake && gameObject.activeInHierarchy){
-					// Stopping first keeps repeat checks from stacking several shake loops.
-					StopAllCoroutines();
 					StartCoroutine(ShakeStoreButton());
 				}
 			}

@@ -356,6 +356,7 @@ public class NativeMobileManager : MonoBehaviour {
 
 	private void OnInterstitialFailedLoading() {
 		Debug.Log("Interstitial Failed Loading");
+		ReloadInterstitial ();
 	}
 
 	private void OnInterstitialOpened() {

@@ -75,6 +75,8 @@ public class Obstacle : MonoBehaviour
     /// </summary>
     public void ResetObstacle()
     {
+        // A shrink still running would otherwise take the scale back toward zero.
+        StopAllCoroutines();
         if (moveToObject != null)
         {
             if (rigidBody != null)

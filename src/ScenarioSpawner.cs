@@ -189,6 +189,7 @@ public class ScenarioSpawner : MonoBehaviour
     {
         totalSpawned = 0;
         currentTier = ScenarioTier.Tier_1;
+        starSpawnRate = 25;
         DisableScenarios();
     }
 

@@ -38,8 +38,8 @@ public class SplinePath : MonoBehaviour {
 
 		int sign = Random.Range (0, 100);
 		if (sign >= 50) {
-			newX *= -1;
-			newY *= -1;
+			newX = 2 * startPoint.x - newX;
+			newY = 2 * startPoint.y - newY;
 		}
 
 		ControlPointX = newX;
@@ -58,6 +58,8 @@ public class SplinePath : MonoBehaviour {
 
 			yield return null;
 		}
+
+		transform.position = endPoint;
 	}
 
 }

@@ -623,8 +623,7 @@ public class StoreController : MonoBehaviour {
         upgradesSelector = HelperMethods.FindChildObjectWithName(gameObject, "UpgradesSelector");
         instance = HelperMethods.FindChildObjectWithName(gameObject, "CoinCount");
 
-        // The coin counter is optional here, though Update writes to it whenever the total
-        // changes.
+        // The coin counter is optional; Update writes to it whenever the total changes.
         if (instance != null)
         {
             coinCounterText = HelperMethods.FindChildObjectWithName(instance, "Count").GetComponent<Text>();
@@ -645,7 +644,7 @@ public class StoreController : MonoBehaviour {
     {
         // Runs once per finished slide: both flags are clear and setCurrentItem was reset by a
         // left or right tap.
-        if (!currentItem.objectMoving && !currentItem.setToMove && !setCurrentItem)
+        if (currentItem != null && !currentItem.objectMoving && !currentItem.setToMove && !setCurrentItem)
         {
             setCurrentItem = true;
 
@@ -664,7 +663,8 @@ public class StoreController : MonoBehaviour {
             if (GameManager.sharedInstance.collectedCoins != coinCounter)
             {
                 coinCounter = GameManager.sharedInstance.collectedCoins;
-                coinCounterText.text = coinCounter.ToString();
+                if (coinCounterText != null)
+                    coinCounterText.text = coinCounter.ToString();
             }
         }
 

@@ -101,10 +101,10 @@ public class StoreItem : MonoBehaviour {
             Vector3 itemPos = transform.localPosition;
             transform.localPosition = Vector3.MoveTowards(itemPos, moveToPos, Time.deltaTime * speed);
 
-            // Stops when the absolute x values match; MoveTowards lands exactly on the target, so
-            // this ends the slide.
-            float xItemPos = Mathf.Abs(itemPos.x);
-            float xMoveToPos = Mathf.Abs(moveToPos.x);
+            // Stops when the x values match; MoveTowards lands exactly on the target, so this ends
+            // the slide.
+            float xItemPos = itemPos.x;
+            float xMoveToPos = moveToPos.x;
 
             if (xItemPos - xMoveToPos == 0)
                 objectMoving = false;

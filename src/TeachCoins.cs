@@ -67,14 +67,15 @@ public class TeachCoins : MonoBehaviour
 
 			Color tempColor = teachCoinsText.color;
 			float fadeSpeed = timer / 0.50f;
-			// Alpha is not restored when the canvas is hidden, so the text can stay transparent if
-			// the canvas is shown again.
+			// Alpha is restored when the canvas is hidden, so the text shows if the canvas is shown
+			// again.
 			teachCoinsText.color = new Color(tempColor.r, tempColor.g, tempColor.b, fadeSpeed);
 
 			if( timer <= 0.0f )
 			{
 				teachCoinsCanvas.enabled = false;
 				fadeText = false;
+				teachCoinsText.color = new Color(tempColor.r, tempColor.g, tempColor.b, 1.0f);
 			}
 		}
 	}

@@ -518,7 +518,7 @@ public class UiManager : MonoBehaviour
 
         // Sort out player position
         GameManager.sharedInstance.player.transform.position = new Vector3(0, Camera.main.transform.position.y - 10 - 2.75f, 0);
-        GameManager.sharedInstance.player.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        GameManager.sharedInstance.player.transform.rotation = Quaternion.identity;
 
         // While coins are still in flight, the coin UI is left up so their animation can finish.
         if (!CoinsForAd.sharedInstance.coinsInFlight)
@@ -578,7 +578,7 @@ public class UiManager : MonoBehaviour
 
             // Sort out player position
             GameManager.sharedInstance.player.transform.position = new Vector3(0, Camera.main.transform.position.y - 10 - 2.75f, 0);
-            GameManager.sharedInstance.player.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+            GameManager.sharedInstance.player.transform.rotation = Quaternion.identity;
         }
     }
 

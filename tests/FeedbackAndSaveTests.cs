@@ -186,21 +186,33 @@ public class FeedbackAndSaveTests : Play, IDisposable
 		}
 	}
 
+	// A refused save (issue 19, item 9) leaves the game starting from the first-launch defaults.
 	[Fact]
-	public void ASaveFileOfAnotherTypeIsRefused()
+	public void ASaveFileOfAnotherTypeOrCutShortIsRefused()
 	{
 		Foreign.built = 0;
-		using (FileStream file = File.Create(Path.Combine(DataPath, "gameData_0.dat")))
+		string save = Path.Combine(DataPath, "gameData_0.dat");
+		using (FileStream file = File.Create(save))
 		{
 #pragma warning disable SYSLIB0011
 			new BinaryFormatter().Serialize(file, new List<Foreign> { new Foreign() });
 #pragma warning restore SYSLIB0011
 		}
-		Scenes.Start(DataPath, false);
-		Wait(2);
-		Assert.Contains("Exception: System.Runtime.Serialization.SerializationException: Unexpected type in save data", Output);
+		Relaunch();
 		Assert.Equal(0, Foreign.built);
-		Assert.DoesNotContain("InvalidCastException", Output);
+		Assert.DoesNotContain("Exception", Output);
+		Assert.True(GameManager.sharedInstance.dataLoaded);
+		Assert.True(Get<Button>("UI/StartButton/Start").interactable);
+
+		// A save cut short, as when the app is killed while writing it.
+		GameManager.sharedInstance.AddCoins(30);
+		GameManager.sharedInstance.SaveGameData();
+		byte[] saved = File.ReadAllBytes(save);
+		File.WriteAllBytes(save, saved[..(saved.Length / 2)]);
+		Relaunch();
+		Assert.True(GameManager.sharedInstance.dataLoaded);
+		Assert.Equal(0, GameManager.sharedInstance.collectedCoins);
+		Assert.NotNull(Find("Tutorial"));
 	}
 
 	[Fact]

@@ -69,6 +69,16 @@ public partial class RunTests
 		Do("tap UI/GameOverUI/Continue Button");
 		Assert.Equal(0, Game.collectedCoins);
 		Assert.True(Get<Canvas>("UI/CountDownScreen").enabled);
+
+		// Two continues a run (issue 19, item 3): after the second, stars enough no longer offer one.
+		Game.collectedCoins = 100;
+		Wait(2.2f);
+		CrashAndWaitForMenu();
+		Do("tap UI/GameOverUI/Continue Button");
+		Assert.True(Get<Canvas>("UI/CountDownScreen").enabled);
+		Wait(2.2f);
+		CrashAndWaitForMenu();
+		Assert.False(Get<Button>("UI/GameOverUI/Continue Button").interactable);
 	}
 
 	[Fact]
@@ -132,6 +142,7 @@ public partial class RunTests
 		Do("tap UI/GameOverUI/Restart");
 		Wait(3.2f);
 		Assert.Equal(ScenarioTier.Tier_1, Scenarios().Single().scenarioTier);
+		Assert.Equal(25, ScenarioSpawner.sharedInstance.starSpawnRate);
 		Assert.DoesNotContain(walls, w => w.wallsEnabled);
 	}
 
@@ -198,6 +209,9 @@ public partial class RunTests
 		Wait(1.5f);
 		Assert.True(ship.enabled);
 		Assert.Equal(27.5f - 10, Ship.y, 2);
+		// The backgrounds move to the respawn (issue 19, item 1): the lowest starts at the height
+		// of a whole background below the ship.
+		Assert.Equal(13.6f, Find("Backgrounds/BG_1").transform.position.y, 2);
 	}
 
 	// Issue 6, item 3: PlayerManager.Awake starts WaitForGameManager.
