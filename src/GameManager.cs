@@ -105,11 +105,11 @@ public class GameManager : MonoBehaviour
 
 	void Update()
 	{
-		float currentTimeScale = Time.realtimeSinceStartup;
+		float currentTimeSinceStartup = Time.realtimeSinceStartup;
 		// Real time is used, so this delta keeps counting when Time.timeScale is 0. On the first
 		// frame the previous value is 0, so the delta is the whole time since startup.
-		realWorldDeltaTime = currentTimeScale - previousTimeSinceStartup;
-		previousTimeSinceStartup = currentTimeScale;
+		realWorldDeltaTime = currentTimeSinceStartup - previousTimeSinceStartup;
+		previousTimeSinceStartup = currentTimeSinceStartup;
 
 		//just a safe guard
 		if(realWorldDeltaTime < 0f)
@@ -153,10 +153,10 @@ public class GameManager : MonoBehaviour
 		if(tutorialCompleted == true)
 		{
 			replayingTutorial = false;
-			PlayerShipCollider playerTransform = obj.gameObject.GetComponent<PlayerShipCollider>();
-			if(playerTransform != null)
+			PlayerShipCollider playerShipCollider = obj.gameObject.GetComponent<PlayerShipCollider>();
+			if(playerShipCollider != null)
 			{
-				if(playerTransform.gameObject.transform.position.y >= 0)
+				if(playerShipCollider.gameObject.transform.position.y >= 0)
 				{
 					CameraController.sharedInstance.StartFollowingPlayer();
 					UiManager.sharedInstance.FirstCountDown();

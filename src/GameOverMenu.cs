@@ -100,10 +100,10 @@ public class GameOverMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Despite the name this takes the run time in seconds, not coins. Above 60 s it prints m:ss.s,
-	/// e.g. 75.3 becomes "1:15.3"; at or below 60 it prints ss.s.
+	/// Takes the run time in seconds. Above 60 s it prints m:ss.s, e.g. 75.3 becomes "1:15.3"; at or
+	/// below 60 it prints ss.s.
 	/// </summary>
-	public void SetCoins(float score){
+	public void SetScore(float score){
 		this.score = score;
 		long convertScore = (long)(score * 100);
 

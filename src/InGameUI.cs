@@ -196,12 +196,12 @@ public class InGameUI : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The game-over UI must be enabled before the time is handed over, because SetCoins also
+	/// The game-over UI must be enabled before the time is handed over, because SetScore also
 	/// writes the high score.
 	/// </summary>
 	void OnGameOver(){
 		UiManager.sharedInstance.SetGameOverUIEnabled();
-		GameOverMenu.sharedInstance.SetCoins(gameTimer);
+		GameOverMenu.sharedInstance.SetScore(gameTimer);
 
 		OnPauseGame();
 	}

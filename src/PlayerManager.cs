@@ -18,8 +18,8 @@ public class PlayerManager : MonoBehaviour
 	private float MAX_VELOCITY_X = 3.5f;	// lateral speed
 	public float MAX_VELOCITY_Y = 5.0f;	// forward speed
 	private float accelerationX;
-	private float savedAccelerationX;
-	private float savedAccelerationY;
+	private float savedVelocityX;
+	private float savedVelocityY;
 	private Vector2 position;
 	private Vector3 respawnPoint;
 
@@ -585,11 +585,11 @@ public class PlayerManager : MonoBehaviour
 
 	private void OnResumeWithVelocity()
 	{
-		rigidBody.velocity = new Vector2(savedAccelerationX, savedAccelerationY); ;
+		rigidBody.velocity = new Vector2(savedVelocityX, savedVelocityY); ;
 		takingInput = true;
 		playerCanMove = true;
-		savedAccelerationX = 0.0f;
-		savedAccelerationY = 0.0f;
+		savedVelocityX = 0.0f;
+		savedVelocityY = 0.0f;
 	}
 
 	private void OnStartGame()
@@ -615,8 +615,8 @@ public class PlayerManager : MonoBehaviour
 	private void OnContinueButtonPressed()
 	{
 		// Reset things
-		savedAccelerationX = 0.0f;
-		savedAccelerationY = 0.0f;
+		savedVelocityX = 0.0f;
+		savedVelocityY = 0.0f;
 
 		// Reset
 		shipGameObject.SetActive(true);
@@ -679,8 +679,8 @@ public class PlayerManager : MonoBehaviour
 	{
 		takingInput = false;
 		playerCanMove = false;
-		savedAccelerationX = rigidBody.velocity.x;
-		savedAccelerationY = rigidBody.velocity.y;
+		savedVelocityX = rigidBody.velocity.x;
+		savedVelocityY = rigidBody.velocity.y;
 
 		position = transform.position;
 
@@ -699,8 +699,8 @@ public class PlayerManager : MonoBehaviour
 			normalTrailPS.Play();
 		}
 
-		savedAccelerationX = 0.0f;
-		savedAccelerationY = 0.0f;
+		savedVelocityX = 0.0f;
+		savedVelocityY = 0.0f;
 
 		rigidBody.velocity = Vector3.zero;
 		rigidBody.angularVelocity = Vector3.zero;

@@ -99,9 +99,9 @@ public class ScenarioSpawner : MonoBehaviour
         {
             randomScenarioNum = Random.Range(1, maxTierNumber + 1);
 
-            // Despite the name, true means the number is NOT in usedObjects; a scenario is taken
-            // only when not found there.
-            var alreadyUsed = true;
+            // True while the number is not in usedObjects; a scenario is taken only when not found
+            // there.
+            var notUsed = true;
 
             // tierLevel is never Tier_4 here, so the list is scanned only when it has entries.
             if ((usedObjects.Count >= 1) || tierLevel == ScenarioTier.Tier_4)
@@ -110,13 +110,13 @@ public class ScenarioSpawner : MonoBehaviour
                 {
                     if (prevScenario.scenarioTier == tierLevel &&  prevScenario.scenarioNumber == randomScenarioNum)
                     {
-                        alreadyUsed = false;
+                        notUsed = false;
                         break;
                     }
                 }
             }
 
-            if (alreadyUsed)
+            if (notUsed)
             {
                 scenario = CheckAlreadySpawned(randomScenarioNum, tierLevel);
 

@@ -69,9 +69,9 @@ public class SplashScreen : MonoBehaviour {
 				timer += Time.deltaTime;
 
 				if (timer >= maxTimer){
-					float test = .5f;
-					maxTimer = test;
-					timer = test;
+					float fadeTime = .5f;
+					maxTimer = fadeTime;
+					timer = fadeTime;
 					// The hold goes straight to fading the canvas, so the fadeOutImage state is
 					// never entered.
 					fadeState = FadeState.fadeOutCanvas;
@@ -82,9 +82,9 @@ public class SplashScreen : MonoBehaviour {
 				float percent = timer/maxTimer;
 
 				if (timer <= 0){
-					float test = 0.25f;
-					maxTimer = test;
-					timer = test;
+					float fadeTime = 0.25f;
+					maxTimer = fadeTime;
+					timer = fadeTime;
 					percent = 0.0f;
 					fadeState = FadeState.fadeOutCanvas;
 				}

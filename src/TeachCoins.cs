@@ -66,10 +66,10 @@ public class TeachCoins : MonoBehaviour
 			timer -= Time.deltaTime;
 
 			Color tempColor = teachCoinsText.color;
-			float fadeSpeed = timer / 0.50f;
+			float alpha = timer / 0.50f;
 			// Alpha is restored when the canvas is hidden, so the text shows if the canvas is shown
 			// again.
-			teachCoinsText.color = new Color(tempColor.r, tempColor.g, tempColor.b, fadeSpeed);
+			teachCoinsText.color = new Color(tempColor.r, tempColor.g, tempColor.b, alpha);
 
 			if( timer <= 0.0f )
 			{

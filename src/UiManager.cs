@@ -865,16 +865,16 @@ public class UiManager : MonoBehaviour
         GameObject go = HelperMethods.FindChildObjectWithName(mainMenu.gameObject, "Share");
         if (go != null)
         {
-            GameObject androidGO = HelperMethods.FindChildObjectWithName(go, "Android_Share");
-            if (androidGO != null)
+            GameObject iconObject = HelperMethods.FindChildObjectWithName(go, "Android_Share");
+            if (iconObject != null)
             {
-                Android_icon = androidGO.GetComponent<Image>();
+                Android_icon = iconObject.GetComponent<Image>();
             }
 
-            androidGO = HelperMethods.FindChildObjectWithName(go, "IOS_Share");
-            if(androidGO != null)
+            iconObject = HelperMethods.FindChildObjectWithName(go, "IOS_Share");
+            if(iconObject != null)
             {
-                IOS_icon = androidGO.GetComponent<Image>();
+                IOS_icon = iconObject.GetComponent<Image>();
             }
         }
 
@@ -1060,14 +1060,14 @@ public class UiManager : MonoBehaviour
     /// </summary>
     IEnumerator FadeOutUI(ArrayList canvases, ArrayList canvasGroups, float fadeOutTimerLength, FadeCallback callback = null)
     {
-        float fadeInTimer = fadeOutTimerLength;
+        float fadeOutTimer = fadeOutTimerLength;
 
-        while (fadeInTimer > 0)
+        while (fadeOutTimer > 0)
         {
-            fadeInTimer -= Time.deltaTime;
+            fadeOutTimer -= Time.deltaTime;
             // On the last frame the ratio can drop below 0. For example, -0.01 over 0.15 gives
             // about -0.07.
-            float alphaPercent = fadeInTimer / fadeOutTimerLength;
+            float alphaPercent = fadeOutTimer / fadeOutTimerLength;
             foreach (CanvasGroup thisCanvasGroup in canvasGroups)
             {
                 thisCanvasGroup.alpha = alphaPercent;

@@ -32,8 +32,8 @@ public class UiStar : MonoBehaviour
         gameObject.SetActive(true);
 
         // The star starts at a random spot within 125 units of start.
-        Vector3 stuff = Random.insideUnitCircle * 125;
-        Vector3 starStart = new Vector3(start.x + stuff.x, start.y + stuff.y, start.z);
+        Vector3 offset = Random.insideUnitCircle * 125;
+        Vector3 starStart = new Vector3(start.x + offset.x, start.y + offset.y, start.z);
 
         transform.localPosition = starStart;
         star.enabled = true;

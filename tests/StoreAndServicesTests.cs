@@ -369,7 +369,7 @@ public class StoreAndServicesTests : Play
 		bool Prompt(float best, float run, int ships, int deaths)
 		{
 			GameOverMenu.sharedInstance.SetHighScore(best);
-			GameOverMenu.sharedInstance.SetCoins(run);
+			GameOverMenu.sharedInstance.SetScore(run);
 			StoreController.sharedInstance.shipsPurchased = ships;
 			Game.deathsSinceStart = deaths;
 			return native.ShowRateGameOnDeath();
