@@ -156,7 +156,7 @@ public class BackgroundManager : MonoBehaviour
 
     void SetPosition(GameObject bg, Vector3 position)
     {
-        bg.transform.transform.position = new Vector3(position.x, position.y + scaler, position.z);
+        bg.transform.position = new Vector3(position.x, position.y + scaler, position.z);
     }
 
     void DisableSideWalls()

@@ -15,7 +15,7 @@ public class CoinsForAd : MonoBehaviour
     int coinsReceived = 20;
     float startingRot;
 
-    System.Collections.ArrayList coins;
+    ArrayList coins;
 
     //refs
     Canvas canvas;
@@ -183,7 +183,7 @@ public class CoinsForAd : MonoBehaviour
         Vector3 tempRot = holder.transform.rotation.eulerAngles;
         startingRot = tempRot.z;
 
-        coins = new System.Collections.ArrayList();
+        coins = new ArrayList();
 
         // Pool of stars built once and reused on each ad.
         for (int counter = 0; counter < coinsReceived / 2; counter++)

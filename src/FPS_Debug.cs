@@ -10,9 +10,7 @@ public class FPS_Debug : MonoBehaviour
 
     void Awake()
     {
-        GameObject tempObj = this.gameObject;
-
-        FPS_counter = HelperMethods.FindChildObjectWithName(tempObj, "FPS").GetComponent<Text>();
+        FPS_counter = HelperMethods.FindChildObjectWithName(gameObject, "FPS").GetComponent<Text>();
     }
 
     void Update()

@@ -81,7 +81,7 @@ public class GameOverMenu : MonoBehaviour {
 
 		if (update){
 			bool interactable = false;
-			if (GameManager.sharedInstance.collectedCoins >= 25 && continuesLeft > 0){
+			if (GameManager.sharedInstance.collectedCoins >= GameManager.sharedInstance.continuePrice && continuesLeft > 0){
 				interactable = true;
 			}
 			continueButton.interactable = interactable;
@@ -130,9 +130,7 @@ public class GameOverMenu : MonoBehaviour {
 	/// </summary>
 	public void SetHighScore(float score){
 		highScore = score;
-		long convertScore = (long)(score * 100);
-
-		convertScore = (long)(score * 1000);
+		long convertScore = (long)(score * 1000);
 
 		GameManager.sharedInstance.SubmitScoreToLeaderboard(convertScore);
 

@@ -170,7 +170,7 @@ public class InGameUI : MonoBehaviour {
 		if (dashAlpha.alpha == 1){
 			timer += Time.deltaTime;
 			float phase = Mathf.Sin(timer/0.5f);
-			float blueAmount = Mathf.Abs(phase * 1.0f);
+			float blueAmount = Mathf.Abs(phase);
 
 			dashImage.color = new Color(1.0f, 1.0f,blueAmount);
 		}

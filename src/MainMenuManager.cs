@@ -19,7 +19,7 @@ public class MainMenuManager : MonoBehaviour {
 		starPeCanvas = HelperMethods.FindObjectWithName("StarParticleSpawnerScreen").GetComponent<Canvas>();
 
 		menuStarPE = HelperMethods.FindChildObjectWithName(starPeCanvas.gameObject, "StoreStarSpawner");
-		menuStarPE.gameObject.SetActive(false);
+		menuStarPE.SetActive(false);
 	}
 
 	/// <summary>
@@ -99,9 +99,9 @@ public class MainMenuManager : MonoBehaviour {
 					}
 
 					if (menuStarPE != null){
-						menuStarPE.gameObject.SetActive(false);
+						menuStarPE.SetActive(false);
 						// Toggling the spawner off and on restarts its effect each cycle.
-						menuStarPE.gameObject.SetActive(true);
+						menuStarPE.SetActive(true);
 					}
 				}
 			}

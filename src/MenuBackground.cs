@@ -203,7 +203,7 @@ public class MenuBackground : MonoBehaviour {
 		spawnAreaLeft = spawnAreaRight-2;
 
 		spawnAreaTop = (int)Mathf.Ceil(height-1);
-		spawnAreaBottom = (int)spawnAreaTop - (int)spawnAreaTop/3;
+		spawnAreaBottom = spawnAreaTop - spawnAreaTop/3;
 	}
 
 	private void MoveBackground(){

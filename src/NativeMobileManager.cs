@@ -24,7 +24,7 @@ public class NativeMobileManager : MonoBehaviour {
 	{
 		bool showPromptingMessage = false;
 
-		if ((int) rateGameState == 0) {
+		if (rateGameState == RateGameEnum.none) {
 			// ...if they reached their best score
 			// ...and have purchased a ship
 			if ((GameOverMenu.sharedInstance.GetHighScore () / 60f >= 0.8f)

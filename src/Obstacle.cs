@@ -247,7 +247,7 @@ public class Obstacle : MonoBehaviour
             float atan = HelperMethods.atan2_XY(transform.position, moveToObject.transform.position);
             xVelocity = speed * Mathf.Cos(atan);
             yVelocity = speed * Mathf.Sin(atan);
-            atan = atan * (180 / Mathf.PI);
+            atan = atan * Mathf.Rad2Deg;
             transform.rotation = Quaternion.AngleAxis(atan, Vector3.forward);
         }
     }

@@ -585,7 +585,7 @@ public class PlayerManager : MonoBehaviour
 
 	private void OnResumeWithVelocity()
 	{
-		rigidBody.velocity = new Vector2(savedVelocityX, savedVelocityY); ;
+		rigidBody.velocity = new Vector2(savedVelocityX, savedVelocityY);
 		takingInput = true;
 		playerCanMove = true;
 		savedVelocityX = 0.0f;

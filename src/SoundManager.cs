@@ -45,7 +45,7 @@ public class SoundManager : MonoBehaviour {
 		unlockShipSound = HelperMethods.FindChildObjectWithName (this.gameObject, "UnlockShip").GetComponent<AudioSource>();
 		storeError = HelperMethods.FindChildObjectWithName (this.gameObject, "StoreError").GetComponent<AudioSource>();
 
-		soundFadeOutCallback =  new SoundManager.Callback(MusicFadedOutCompleted);
+		soundFadeOutCallback = new Callback(MusicFadedOutCompleted);
 		StartCoroutine (GetSoundMuted ());
 	}
 

@@ -125,12 +125,7 @@ public class SpawnedScenario : MonoBehaviour {
             startMoveTrigger= childStart.GetComponent<BeginScenarioTrigger>();
         }
 
-        GameObject spawnLoc = HelperMethods.FindChildObjectWithName(this.gameObject, "Spawn Location");
-
-        if(spawnLoc != null)
-        {
-            spawnLocation = spawnLoc;
-        }
+        spawnLocation = HelperMethods.FindChildObjectWithName(this.gameObject, "Spawn Location");
 
         childObstacles = this.GetComponentsInChildren<Obstacle>();
 

@@ -36,7 +36,7 @@ public class StarCollectUI : MonoBehaviour {
         sharedInstance = this;
 
         moveStarToPoint = HelperMethods.FindChildObjectWithName(this.gameObject, "MoveStarToPoint");
-        canvasRectTransform = GetComponent<Canvas>().GetComponent<RectTransform>();
+        canvasRectTransform = GetComponent<RectTransform>();
         GetComponent<Canvas>().enabled = true;
         GameObject go = null;
         coins = new ArrayList();

@@ -311,7 +311,7 @@ public class StoreController : MonoBehaviour {
             {
                 DisableAllButtons();
                 blankButton.gameObject.SetActive(true);
-                alreadyUnlockedText.gameObject.SetActive(true);
+                alreadyUnlockedText.SetActive(true);
             }
         }
         else if (storeLocation == StoreLocation.Main)
@@ -331,7 +331,7 @@ public class StoreController : MonoBehaviour {
     void DisableAllButtons()
     {
         blankButton.gameObject.SetActive(true);
-        alreadyUnlockedText.gameObject.SetActive(false);
+        alreadyUnlockedText.SetActive(false);
         blankButton.gameObject.SetActive(false);
         unlockButton.gameObject.SetActive(false);
         selectButton.gameObject.SetActive(false);
@@ -606,7 +606,7 @@ public class StoreController : MonoBehaviour {
         blankButton = HelperMethods.FindChildObjectWithName(gameObject, "BlankButton").GetComponent<Image>();
         alreadyUnlockedText = HelperMethods.FindChildObjectWithName(blankButton.gameObject, "AlreadyUnlocked");
         blankButton.gameObject.SetActive(false);
-        alreadyUnlockedText.gameObject.SetActive(false);
+        alreadyUnlockedText.SetActive(false);
 
         GameObject instance = HelperMethods.FindChildObjectWithName(unlockButton.gameObject, "CostHolder");
         unlockCostText = instance.GetComponentInChildren<Text>();

@@ -494,8 +494,7 @@ public class UiManager : MonoBehaviour
     {
         // The price is read from GameManager on every call, so a price change takes effect on the
         // next continue.
-        int thiscoinPrice = GameManager.sharedInstance.continuePrice;
-        GameManager.sharedInstance.SubtractCoins(thiscoinPrice);
+        GameManager.sharedInstance.SubtractCoins(GameManager.sharedInstance.continuePrice);
     }
 
     public void FirstCountDown()
@@ -982,28 +981,26 @@ public class UiManager : MonoBehaviour
     /// </summary>
     private void GetUICanvases()
     {
-        GameObject thisUIMgr = gameObject;
-
-        mainMenu = HelperMethods.FindChildObjectWithName(thisUIMgr, "MainMenu").GetComponent<Canvas>();
+        mainMenu = HelperMethods.FindChildObjectWithName(gameObject, "MainMenu").GetComponent<Canvas>();
         mainMenuCanvasGroup = mainMenu.GetComponent<CanvasGroup>();
-        gameOver = HelperMethods.FindChildObjectWithName(thisUIMgr, "GameOverUI").GetComponent<Canvas>();
+        gameOver = HelperMethods.FindChildObjectWithName(gameObject, "GameOverUI").GetComponent<Canvas>();
         gameOverCanvasGroup = gameOver.GetComponent<CanvasGroup>();
-        startButton = HelperMethods.FindChildObjectWithName(thisUIMgr, "StartButton").GetComponent<Canvas>();
+        startButton = HelperMethods.FindChildObjectWithName(gameObject, "StartButton").GetComponent<Canvas>();
         startButtonCanvasGroup = startButton.GetComponent<CanvasGroup>();
-        inGame = HelperMethods.FindChildObjectWithName(thisUIMgr, "InGame").GetComponent<Canvas>();
-        continueButton = HelperMethods.FindChildObjectWithName(thisUIMgr, "ContinueButton").GetComponent<Canvas>();
-        countDownScreen = HelperMethods.FindChildObjectWithName(thisUIMgr, "CountDownScreen").GetComponent<Canvas>();
+        inGame = HelperMethods.FindChildObjectWithName(gameObject, "InGame").GetComponent<Canvas>();
+        continueButton = HelperMethods.FindChildObjectWithName(gameObject, "ContinueButton").GetComponent<Canvas>();
+        countDownScreen = HelperMethods.FindChildObjectWithName(gameObject, "CountDownScreen").GetComponent<Canvas>();
         countDown = countDownScreen.GetComponent<CountDownScreen>();
-        pausedScreen = HelperMethods.FindChildObjectWithName(thisUIMgr, "PausedScreen").GetComponent<Canvas>();
-        storeController = HelperMethods.FindChildObjectWithName(thisUIMgr, "Store Screen").GetComponent<Canvas>();
+        pausedScreen = HelperMethods.FindChildObjectWithName(gameObject, "PausedScreen").GetComponent<Canvas>();
+        storeController = HelperMethods.FindChildObjectWithName(gameObject, "Store Screen").GetComponent<Canvas>();
         storeControllerCanvasGroup = storeController.GetComponent<CanvasGroup>();
-        errorScreen = HelperMethods.FindChildObjectWithName(thisUIMgr, "ErrorScreen").GetComponent<Canvas>();
-        coinsForAd = HelperMethods.FindChildObjectWithName(thisUIMgr, "CoinsForAdScreen").GetComponent<Canvas>();
+        errorScreen = HelperMethods.FindChildObjectWithName(gameObject, "ErrorScreen").GetComponent<Canvas>();
+        coinsForAd = HelperMethods.FindChildObjectWithName(gameObject, "CoinsForAdScreen").GetComponent<Canvas>();
         coinsForAdCanvasGroup = coinsForAd.GetComponent<CanvasGroup>();
-        settingsScreen = HelperMethods.FindChildObjectWithName(thisUIMgr, "Settings Screen").GetComponent<Canvas>();
+        settingsScreen = HelperMethods.FindChildObjectWithName(gameObject, "Settings Screen").GetComponent<Canvas>();
         settingScreenCanvasGroup = settingsScreen.GetComponent<CanvasGroup>();
-        starParticleSystemScreen = HelperMethods.FindChildObjectWithName(thisUIMgr, "StarParticleSpawnerScreen").GetComponent<Canvas>();
-        loadingSpinnerCanvas = HelperMethods.FindChildObjectWithName(thisUIMgr, "LoadingSpinner").GetComponent<Canvas>();
+        starParticleSystemScreen = HelperMethods.FindChildObjectWithName(gameObject, "StarParticleSpawnerScreen").GetComponent<Canvas>();
+        loadingSpinnerCanvas = HelperMethods.FindChildObjectWithName(gameObject, "LoadingSpinner").GetComponent<Canvas>();
     }
 
     #endregion

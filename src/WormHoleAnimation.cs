@@ -93,8 +93,7 @@ public class WormHoleAnimation : MonoBehaviour
             // The scale rises linearly with time, e.g. 0.5 s of 1.0 s gives 0.5; it can pass 1
             // slightly on the final frame.
             float scale = timer / maxTime;
-            float calcScale = 1.0f * scale;
-            transform.localScale = new Vector3(calcScale, calcScale, 1);
+            transform.localScale = new Vector3(scale, scale, 1);
             if (timer >= maxTime)
             {
                 runTimer = false;
