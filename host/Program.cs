@@ -166,9 +166,9 @@ public static class Program
 		throw new PathException("No object at " + string.Join(" ", words.Skip(1)));
 	}
 
-	static string Path0(GameObject go)
+	static string PathOf(GameObject go)
 	{
-		return go.transform.parent == null ? go.name : Path0(go.transform.parent.gameObject) + "/" + go.name;
+		return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 	}
 
 	// Why a player can't reach this control, or null when it can be used.
@@ -311,7 +311,7 @@ public static class Program
 		}
 	}
 
-	static string F(float f)
+	static string FormatNumber(float f)
 	{
 		return f.ToString("0.##", CultureInfo.InvariantCulture);
 	}
@@ -326,19 +326,19 @@ public static class Program
 			GameObject bar = Find("Loading/Slider");
 			return "Loading" + (bar != null ? " " + Math.Round(bar.GetComponent<Slider>().value * 100) + "%" : string.Empty) + "\n";
 		}
-		s.Append("Stars " + gm.collectedCoins + ", best " + F(gm.GetHighScore()) + " s");
+		s.Append("Stars " + gm.collectedCoins + ", best " + FormatNumber(gm.GetHighScore()) + " s");
 		if (InGameUI.sharedInstance != null)
 		{
-			s.Append(", run " + F(InGameUI.sharedInstance.gameTimer) + " s");
+			s.Append(", run " + FormatNumber(InGameUI.sharedInstance.gameTimer) + " s");
 		}
-		s.Append(", player " + gm.player.transform.position + ", camera " + Camera.main.transform.position + ", time scale " + F(Time.timeScale) + "\n");
+		s.Append(", player " + gm.player.transform.position + ", camera " + Camera.main.transform.position + ", time scale " + FormatNumber(Time.timeScale) + "\n");
 		List<string> showing = new List<string>();
 		foreach (Canvas canvas in Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Canvas>()))
 		{
 			if (canvas.enabled && Blocked(canvas.gameObject) == null)
 			{
 				CanvasGroup group = canvas.GetComponent<CanvasGroup>();
-				showing.Add(Path0(canvas.gameObject) + (group != null && group.alpha < 1 ? " (alpha " + F(group.alpha) + ")" : string.Empty));
+				showing.Add(PathOf(canvas.gameObject) + (group != null && group.alpha < 1 ? " (alpha " + FormatNumber(group.alpha) + ")" : string.Empty));
 			}
 		}
 		s.Append("Showing: " + string.Join(", ", showing) + "\n");
@@ -388,11 +388,11 @@ public static class Program
 		}
 		if (c is CanvasGroup)
 		{
-			return "alpha " + F((c as CanvasGroup).alpha);
+			return "alpha " + FormatNumber((c as CanvasGroup).alpha);
 		}
 		if (c is Text)
 		{
-			return "\"" + (c as Text).text + "\"" + ((c as Text).color.a < 1 ? " alpha " + F((c as Text).color.a) : string.Empty);
+			return "\"" + (c as Text).text + "\"" + ((c as Text).color.a < 1 ? " alpha " + FormatNumber((c as Text).color.a) : string.Empty);
 		}
 		if (c is Image)
 		{
@@ -405,7 +405,7 @@ public static class Program
 		}
 		if (c is Slider)
 		{
-			return "slider " + F((c as Slider).value);
+			return "slider " + FormatNumber((c as Slider).value);
 		}
 		if (c is InputField)
 		{

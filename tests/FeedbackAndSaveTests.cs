@@ -186,7 +186,7 @@ public class FeedbackAndSaveTests : Play, IDisposable
 		}
 	}
 
-	// A refused save (issue 19, item 9) leaves the game starting from the first-launch defaults.
+	// A refused save leaves the game starting from the first-launch defaults.
 	[Fact]
 	public void ASaveFileOfAnotherTypeOrCutShortIsRefused()
 	{

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The rules the run's jobs rest on (issue 9), and the tests for items 2 and 3 of issue 6.
+// The rules the run's jobs rest on.
 public partial class RunTests
 {
 	[Fact]
@@ -70,7 +70,7 @@ public partial class RunTests
 		Assert.Equal(0, Game.collectedCoins);
 		Assert.True(Get<Canvas>("UI/CountDownScreen").enabled);
 
-		// Two continues a run (issue 19, item 3): after the second, stars enough no longer offer one.
+		// Two continues a run: after the second, stars enough no longer offer one.
 		Game.collectedCoins = 100;
 		Wait(2.2f);
 		CrashAndWaitForMenu();
@@ -162,7 +162,7 @@ public partial class RunTests
 		Assert.True(Get<AudioSource>("SoundManager/BlackholeDeath").isPlaying);
 	}
 
-	// Issue 6, item 2: a crash in either tutorial lesson goes through PlayerManager.PlayExplosionInTutorial.
+	// A crash in either tutorial lesson goes through PlayerManager.PlayExplosionInTutorial.
 	[Fact]
 	public void ACrashInTheTutorialHidesTheShipAndPlaysTheExplosionBeforeTheRespawn()
 	{
@@ -183,7 +183,7 @@ public partial class RunTests
 		Assert.True(Ship.y < 5);
 		Assert.Equal(9.5f + 2.75f, Camera.main.transform.position.y, 2);
 		Assert.True(Get<SpriteRenderer>("Wormhole/Sprite").enabled);
-		// The wormhole's trigger reaches the respawned ship, so the camera follows it again (issue 14).
+		// The wormhole's trigger reaches the respawned ship, so the camera follows it again.
 		Do("key left down");
 		Wait(0.3f);
 		Do("key left up");
@@ -209,12 +209,12 @@ public partial class RunTests
 		Wait(1.5f);
 		Assert.True(ship.enabled);
 		Assert.Equal(27.5f - 10, Ship.y, 2);
-		// The backgrounds move to the respawn (issue 19, item 1): the lowest starts at the height
+		// The backgrounds move to the respawn: the lowest starts at the height
 		// of a whole background below the ship.
 		Assert.Equal(13.6f, Find("Backgrounds/BG_1").transform.position.y, 2);
 	}
 
-	// Issue 6, item 3: PlayerManager.Awake starts WaitForGameManager.
+	// PlayerManager.Awake starts WaitForGameManager.
 	[Fact]
 	public void WithoutTheShieldBoughtTheShieldObjectIsSwitchedOffAfterLoad()
 	{

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The run (issue 9): one test a job of JOBS.md 2-11, 16 and 19, played through the host's scenes;
+// The run: one test a job of JOBS.md 2-11, 16 and 19, played through the host's scenes;
 // the rules they rest on are in RunRuleTests.cs.
 public partial class RunTests : Play
 {

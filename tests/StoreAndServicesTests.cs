@@ -391,7 +391,7 @@ public class StoreAndServicesTests : Play
 		Assert.False(Prompt(91, 76, 1, 5));
 	}
 
-	// Issue 6, item 1: the store's first screen is the main view.
+	// The store's first screen is the main view.
 	[Fact]
 	public void BackOnTheStoresFirstScreenLeavesAndTheRemoveAdsButtonComesBackAfterACarousel()
 	{
