@@ -103,10 +103,7 @@ public class StoreItem : MonoBehaviour {
 
             // Stops when the x values match; MoveTowards lands exactly on the target, so this ends
             // the slide.
-            float xItemPos = itemPos.x;
-            float xMoveToPos = moveToPos.x;
-
-            if (xItemPos - xMoveToPos == 0)
+            if (itemPos.x == moveToPos.x)
                 objectMoving = false;
         }
     }
